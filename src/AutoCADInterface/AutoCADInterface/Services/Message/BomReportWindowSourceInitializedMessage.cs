@@ -1,0 +1,8 @@
+using imos.MVVMHelper;
+
+namespace AutoCADInterface.Services.Message
+{
+    public class BomReportWindowSourceInitializedMessage : IBomReportWindowSourceInitializedMessage
+    {
+    }
+}
