@@ -1,5 +1,5 @@
-using imos.Base;
-using imos.MVVMHelper;
+using dorrono.Base;
+using dorrono.MVVMHelper;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -59,7 +59,7 @@ namespace AutoCADInterface
         {
             bool? pinnedStatus = null;
             ElementManagerWindowViewModel viewModel = this.DataContext as ElementManagerWindowViewModel;
-            if (imosLogging.CheckBool(viewModel != null, CoderE.DEG_JES, SeverityE.Error, "ElementManagerWindowView.GetMainViewModel_PinnedStatus(): viewModel == null"))
+            if (dorronoLogging.CheckBool(viewModel != null, CoderE.DEG_JES, SeverityE.Error, "ElementManagerWindowView.GetMainViewModel_PinnedStatus(): viewModel == null"))
             {
                 pinnedStatus = viewModel.GetMainViewModel_PinnedStatus();
             }
@@ -69,7 +69,7 @@ namespace AutoCADInterface
         private void SetMainViewModel_PinnedStatus(bool value)
         {
             ElementManagerWindowViewModel viewModel = this.DataContext as ElementManagerWindowViewModel;
-            if (imosLogging.CheckBool(viewModel != null, CoderE.DEG_JES, SeverityE.Error, "ElementManagerWindowView.SetMainViewModel_PinnedStatus(): viewModel == null"))
+            if (dorronoLogging.CheckBool(viewModel != null, CoderE.DEG_JES, SeverityE.Error, "ElementManagerWindowView.SetMainViewModel_PinnedStatus(): viewModel == null"))
             { 
                 viewModel.SetMainViewModel_PinnedStatus(value);
             }

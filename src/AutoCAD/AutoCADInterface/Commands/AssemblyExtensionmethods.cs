@@ -56,7 +56,7 @@ namespace AutoCADInterface
                 }
                 catch (Exception ex)
                 {
-                    imos.Base.imosLogging.Log(imos.Base.CoderE.DEG_JES, ex, $"Commands.AssemblyExtensionmethods.GetAssemblyWithName(\"{name}\")");
+                    dorrono.Base.dorronoLogging.Log(dorrono.Base.CoderE.DEG_JES, ex, $"Commands.AssemblyExtensionmethods.GetAssemblyWithName(\"{name}\")");
                 }
             }
             return retValue;

@@ -1,5 +1,4 @@
-using imos.Base;
-using imos.BaseImports;
+using dorrono.Base;
 using System;
 using System.Runtime.InteropServices;
 
@@ -13,7 +12,7 @@ namespace AutoCADInterface
             Commands command = new Commands();
             command.SetCallingArxName(callingArxName);
             string LogMessage = $"static CommandsHelper.CallElementManager(string, ref string, ref FolderItemType, Guid? = null): command.CallElementManager({itemName.ToStringWithQuotationMarks(false)}, {itemType}, {(id != null ? id.Value.ToString() : "<null>")})...";
-            imos.Base.imosLogging.Log(imos.Base.CoderE.DEG_JES, imos.Base.SeverityE.Info, LogMessage);
+            dorrono.Base.dorronoLogging.Log(dorrono.Base.CoderE.DEG_JES, dorrono.Base.SeverityE.Info, LogMessage);
             return command.CallElementManager(ref itemName, ref itemType, id);
         }
     }

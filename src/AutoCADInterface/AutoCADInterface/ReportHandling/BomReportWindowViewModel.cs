@@ -5,12 +5,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 
-using imos.Base;
-using imos.Data;
-using imos.Data.Model.Auftragsdaten;
-using imos.Data.Model.Report;
-using imos.MVVMHelper;
-using imos.Translation;
+using dorrono.Base;
+using dorrono.Data;
+using dorrono.Data.Model.Auftragsdaten;
+using dorrono.Data.Model.Report;
+using dorrono.MVVMHelper;
+using dorrono.Translation;
 
 using WPFFramework.HelperClassen;
 using WPFFramework.ViewModel.Report;
@@ -141,25 +141,25 @@ namespace AutoCADInterface
 
             _messageBroker.AddReceiver<IStartHelpMessage>(OnStartHelp);
 
-            imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Before creating ReportControlViewModel");
+            dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Before creating ReportControlViewModel");
 
             _mainViewModel = new ReportControlViewModel { BomlistParameters = _bomlistParameters };
 
-            imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): After creating ReportControlViewModel");
+            dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): After creating ReportControlViewModel");
 
             _mainViewModel.ClearBomTree();
 
-            imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Before creating ReportControlView");
+            dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Before creating ReportControlView");
 
             ReportControlView reporttView = new ReportControlView();
             reporttView.DataContext = _mainViewModel;
 
-            imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): After creating and assigning ReportControlView");
+            dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): After creating and assigning ReportControlView");
 
             SnapIn = reporttView;
             OnPropertyChanged(() => SnapIn);
 
-            imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Constructor complete.");
+            dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Constructor complete.");
 
         }
 
@@ -190,7 +190,7 @@ namespace AutoCADInterface
                 CultureInfo language = msgFile.GetCultureInfo();
                 if (language != null)
                 {
-                    imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture> to \"{0}\" (LCID=0x{1:X4})...",
+                    dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture> to \"{0}\" (LCID=0x{1:X4})...",
                         language.Name, language.LCID));
 
                     // Store original cultures for <ResetCulture()>.
@@ -202,7 +202,7 @@ namespace AutoCADInterface
                     CultureInfo threadUiCulture = new CultureInfo(language.LCID);
                     if (_defaultCulture != null)
                     {
-                        imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentCulture> is \"{0}\" (LCID=0x{1:X4})",
+                        dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentCulture> is \"{0}\" (LCID=0x{1:X4})",
                             _defaultCulture.Name, _defaultCulture.LCID));
 
                         threadCulture.NumberFormat = _defaultCulture.NumberFormat;
@@ -210,7 +210,7 @@ namespace AutoCADInterface
                     }
                     if (_defaultUICulture != null)
                     {
-                        imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentUICulture> is \"{0}\" (LCID=0x{1:X4})",
+                        dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentUICulture> is \"{0}\" (LCID=0x{1:X4})",
                         _defaultUICulture.Name, _defaultUICulture.LCID));
 
                         threadUiCulture.NumberFormat = _defaultUICulture.NumberFormat;
@@ -223,7 +223,7 @@ namespace AutoCADInterface
             }
             else
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.ERROR, "Can't get <IMSGFile> --> can't set <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture>!");
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.ERROR, "Can't get <IMSGFile> --> can't set <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture>!");
             }
         }
 
@@ -231,7 +231,7 @@ namespace AutoCADInterface
         {
             if (_defaultCulture != null)
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> back to \"{0}\" (LCID=0x{1:X4})",
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> back to \"{0}\" (LCID=0x{1:X4})",
                     _defaultCulture.Name, _defaultCulture.LCID));
 
                 Thread.CurrentThread.CurrentCulture = _defaultCulture;
@@ -239,7 +239,7 @@ namespace AutoCADInterface
 
             if (_defaultUICulture != null)
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentUICulture> back to \"{0}\" (LCID=0x{1:X4})",
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentUICulture> back to \"{0}\" (LCID=0x{1:X4})",
                     _defaultUICulture.Name, _defaultUICulture.LCID));
 
                 Thread.CurrentThread.CurrentUICulture = _defaultUICulture;

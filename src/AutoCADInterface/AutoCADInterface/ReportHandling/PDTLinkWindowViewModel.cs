@@ -3,10 +3,10 @@ using System.Globalization;
 using System.Threading;
 using System.Windows.Controls;
 
-using imos.Base;
-using imos.Data;
-using imos.MVVMHelper;
-using imos.Translation;
+using dorrono.Base;
+using dorrono.Data;
+using dorrono.MVVMHelper;
+using dorrono.Translation;
 
 using WPFFramework.HelperClassen;
 using WPFFramework.Services.Message;
@@ -148,7 +148,7 @@ namespace AutoCADInterface
                 CultureInfo language = msgFile.GetCultureInfo();
                 if (language != null)
                 {
-                    imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture> to \"{0}\" (LCID=0x{1:X4})...",
+                    dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture> to \"{0}\" (LCID=0x{1:X4})...",
                         language.Name, language.LCID));
 
                     // Store original cultures for <ResetCulture()>.
@@ -160,7 +160,7 @@ namespace AutoCADInterface
                     CultureInfo threadUiCulture = new CultureInfo(language.LCID);
                     if (_defaultCulture != null)
                     {
-                        imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentCulture> is \"{0}\" (LCID=0x{1:X4})",
+                        dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentCulture> is \"{0}\" (LCID=0x{1:X4})",
                             _defaultCulture.Name, _defaultCulture.LCID));
 
                         threadCulture.NumberFormat = _defaultCulture.NumberFormat;
@@ -168,7 +168,7 @@ namespace AutoCADInterface
                     }
                     if (_defaultUICulture != null)
                     {
-                        imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentUICulture> is \"{0}\" (LCID=0x{1:X4})",
+                        dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Previous <Thread.CurrentThread.CurrentUICulture> is \"{0}\" (LCID=0x{1:X4})",
                         _defaultUICulture.Name, _defaultUICulture.LCID));
 
                         threadUiCulture.NumberFormat = _defaultUICulture.NumberFormat;
@@ -181,7 +181,7 @@ namespace AutoCADInterface
             }
             else
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.ERROR, "Can't get <IMSGFile> --> can't set <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture>!");
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.ERROR, "Can't get <IMSGFile> --> can't set <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture>!");
             }
         }
 
@@ -189,7 +189,7 @@ namespace AutoCADInterface
         {
             if (_defaultCulture != null)
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> back to \"{0}\" (LCID=0x{1:X4})",
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentCulture> back to \"{0}\" (LCID=0x{1:X4})",
                     _defaultCulture.Name, _defaultCulture.LCID));
 
                 Thread.CurrentThread.CurrentCulture = _defaultCulture;
@@ -197,7 +197,7 @@ namespace AutoCADInterface
 
             if (_defaultUICulture != null)
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentUICulture> back to \"{0}\" (LCID=0x{1:X4})",
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, String.Format("Setting <Thread.CurrentThread.CurrentUICulture> back to \"{0}\" (LCID=0x{1:X4})",
                     _defaultUICulture.Name, _defaultUICulture.LCID));
 
                 Thread.CurrentThread.CurrentUICulture = _defaultUICulture;
@@ -249,7 +249,7 @@ namespace AutoCADInterface
         {
             try
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage Start");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage Start");
                 if ((message != null))
                 {
                     if (message.iMode == 1)
@@ -276,11 +276,11 @@ namespace AutoCADInterface
             }
             catch (Exception ex)
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.CATASTROPHE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage Error:" + ex.ToString());
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.CATASTROPHE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage Error:" + ex.ToString());
             }
             finally
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage End");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage End");
 
             }
         }

@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-using imos.Base;
-using imos.MVVMHelper;
+using dorrono.Base;
+using dorrono.MVVMHelper;
 
 namespace AutoCADInterface
 {
@@ -20,7 +20,7 @@ namespace AutoCADInterface
         {
             try
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: PDTLinkWindowView.Window_Loaded(object, RoutedEventArgs)...");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: PDTLinkWindowView.Window_Loaded(object, RoutedEventArgs)...");
                 IUIDispatcher dispatcher = null;
 
                 if (!ServiceLocator.TryResolve(out dispatcher))
@@ -41,11 +41,11 @@ namespace AutoCADInterface
                 if (pdtLinkWindowViewModel != null)
                     pdtLinkWindowViewModel.ViewLoded();
 
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: ...PDTLinkWindowView.Window_Loaded(object, RoutedEventArgs) complete.");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: ...PDTLinkWindowView.Window_Loaded(object, RoutedEventArgs) complete.");
             }
             catch (Exception ex)
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, ex, "PDTLinkWindowView.Window_Loaded(object, RoutedEventArgs): Exception occurred!");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, ex, "PDTLinkWindowView.Window_Loaded(object, RoutedEventArgs): Exception occurred!");
             }
         }
 
@@ -53,18 +53,18 @@ namespace AutoCADInterface
         {
             try
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: OnSourceInitialized(EventArgs)...");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: OnSourceInitialized(EventArgs)...");
                 IMessageBroker messageBroker = null;
                 if (ServiceLocator.TryResolve(out messageBroker))
                 {
                     Services.Message.ICutlistWindowSourceInitializedMessage message = new Services.Message.CutlistWindowSourceInitializedMessage();
                     messageBroker.TryReceive(message);
                 }
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: ...OnSourceInitialized(EventArgs) complete.");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: ...OnSourceInitialized(EventArgs) complete.");
             }
             catch (Exception ex)
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, ex, "PDTLinkWindowView.OnSourceInitialized(EventArgs): Exception occurred!");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, ex, "PDTLinkWindowView.OnSourceInitialized(EventArgs): Exception occurred!");
             }
         }
 
@@ -72,7 +72,7 @@ namespace AutoCADInterface
         {
             try
             {
-                imosLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "PDTLinkWindowView: Window_KeyDown(object, KeyEventArgs)...");
+                dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "PDTLinkWindowView: Window_KeyDown(object, KeyEventArgs)...");
                 if (e.Key == Key.F1)
                 {
                     IMessageBroker messageBroker = null;
@@ -82,11 +82,11 @@ namespace AutoCADInterface
                         messageBroker.TryReceive(message);
                     }
                 }
-                imosLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: ...Window_KeyDown(object, KeyEventArgs) complete.");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: ...Window_KeyDown(object, KeyEventArgs) complete.");
             }
             catch (Exception ex)
             {
-                imosLogging.Log(CoderE.WPFFRAMEWORK, ex, "PDTLinkWindowView.Window_KeyDown(object, KeyEventArgs): Exception occurred!");
+                dorronoLogging.Log(CoderE.WPFFRAMEWORK, ex, "PDTLinkWindowView.Window_KeyDown(object, KeyEventArgs): Exception occurred!");
             }
         }
 

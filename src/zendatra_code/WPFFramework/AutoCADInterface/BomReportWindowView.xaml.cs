@@ -5,9 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows;
-using imos.Base;
-using imos.MVVMHelper;
-using imos.Services;
+using dorrono.Base;
+using dorrono.MVVMHelper;
 using WPFFramework.HelperClassen;
 using AutoCADInterface.Services.Message;
 
@@ -30,7 +29,7 @@ namespace AutoCADInterface
     {
       try
       {
-        imosLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: BomReportWindowView.Window_Loaded(object, RoutedEventArgs)...");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: BomReportWindowView.Window_Loaded(object, RoutedEventArgs)...");
 
         IUIDispatcher uiDispatcher = null;
         if (ServiceLocator.TryResolve<IUIDispatcher>(out uiDispatcher) == false)
@@ -40,8 +39,8 @@ namespace AutoCADInterface
           uiDispatcher.Window = this as Window;
           ServiceLocator.Add<IUIDispatcher>(uiDispatcher);
 
-          imos.MVVMHelper.IApplicationSettings appSettings = null;
-          if (ServiceLocator.TryResolve<imos.MVVMHelper.IApplicationSettings>(out appSettings))
+          dorrono.MVVMHelper.IApplicationSettings appSettings = null;
+          if (ServiceLocator.TryResolve<dorrono.MVVMHelper.IApplicationSettings>(out appSettings))
           {
             appSettings.SetSetting("MAIN_WINDOW", this, true);
           }
@@ -53,11 +52,11 @@ namespace AutoCADInterface
           viewModel.ViewLoded();
         }
 
-        imosLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: ...BomReportWindowView.Window_Loaded(object, RoutedEventArgs) complete.");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: ...BomReportWindowView.Window_Loaded(object, RoutedEventArgs) complete.");
       }
       catch (Exception excp)
       {
-        imosLogging.Log(CoderE.General, excp, "BomReportWindowView.Window_Loaded(object, RoutedEventArgs): Exception occurred!");
+        dorronoLogging.Log(CoderE.General, excp, "BomReportWindowView.Window_Loaded(object, RoutedEventArgs): Exception occurred!");
       }
     }
 
@@ -65,7 +64,7 @@ namespace AutoCADInterface
     {
       try
       {
-        imosLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: OnSourceInitialized(EventArgs)...");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: OnSourceInitialized(EventArgs)...");
 
         IMessageBroker messageBroker = null;
         if (ServiceLocator.TryResolve<IMessageBroker>(out messageBroker))
@@ -74,11 +73,11 @@ namespace AutoCADInterface
           messageBroker.TryReceive<IBomReportWindowSourceInitializedMessage>(message);
         }
 
-        imosLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: ...OnSourceInitialized(EventArgs) complete.");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: ...OnSourceInitialized(EventArgs) complete.");
       }
       catch (Exception excp)
       {
-        imosLogging.Log(CoderE.General, excp, "BomReportWindowView.OnSourceInitialized(EventArgs): Exception occurred!");
+        dorronoLogging.Log(CoderE.General, excp, "BomReportWindowView.OnSourceInitialized(EventArgs): Exception occurred!");
       }
     }
 
@@ -86,7 +85,7 @@ namespace AutoCADInterface
     {
       try
       {
-        imosLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: Window_KeyDown(object, KeyEventArgs)...");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: Window_KeyDown(object, KeyEventArgs)...");
         if (e.Key == Key.F1)
         {
           IMessageBroker messageBroker = null;
@@ -96,11 +95,11 @@ namespace AutoCADInterface
             messageBroker.TryReceive<IStartHelpMessage>(message);
           }
         }
-        imosLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: ...Window_KeyDown(object, KeyEventArgs) complete.");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: ...Window_KeyDown(object, KeyEventArgs) complete.");
       }
       catch (Exception excp)
       {
-        imosLogging.Log(CoderE.General, excp, "BomReportWindowView.Window_KeyDown(object, KeyEventArgs): Exception occurred!");
+        dorronoLogging.Log(CoderE.General, excp, "BomReportWindowView.Window_KeyDown(object, KeyEventArgs): Exception occurred!");
       }
     }
   }

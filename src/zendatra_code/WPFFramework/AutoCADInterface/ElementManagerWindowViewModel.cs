@@ -7,14 +7,12 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Autodesk.AutoCAD.ApplicationServices;
-using imos.Base;
-using imos.Data;
-using imos.MVVMHelper;
-using imos.Services;
-using imos.Data.Model.Basisdaten;
-using imos.LicenseManager;
-using imos.Translation;
+using dorrono.Base;
+using dorrono.Data;
+using dorrono.MVVMHelper;
+using dorrono.Data.Model.Basisdaten;
+using dorrono.LicenseManager;
+using dorrono.Translation;
 using WPFFramework.HelperClassen;
 using WPFFramework.Services;
 using WPFFramework.Services.Message;
@@ -81,7 +79,7 @@ namespace AutoCADInterface
       IMSGFile msgFile = null;
       if ((String.IsNullOrEmpty(msgFileName) == false) && (String.IsNullOrEmpty(language) == false))
       {
-        msgFile = new imos.Translation.MSGFile(msgFileName, language, language2);
+        msgFile = new dorrono.Translation.MSGFile(msgFileName, language, language2);
         msgFile.ShowMSGNumber = showMsgNumbers;
         switch (productType)
         {
@@ -230,7 +228,7 @@ namespace AutoCADInterface
         ISQLConnect sqlConnect = null;
         if (ServiceLocator.TryResolve<ISQLConnect>(out sqlConnect))
         {
-          imosLogging.Log(CoderE.General,
+          dorronoLogging.Log(CoderE.General,
             SeverityE.Info,
             "Database-Connection found in ServiceLocator - no connect needed");
         }
@@ -256,7 +254,7 @@ namespace AutoCADInterface
         }
         catch (Exception exc)
         {
-          imosLogging.Log(CoderE.General, exc, null);
+          dorronoLogging.Log(CoderE.General, exc, null);
         }
 
         SetCulture();
@@ -304,7 +302,7 @@ namespace AutoCADInterface
         var culture = msgFile.GetCultureInfo();
         if (culture != null)
         {
-          imosLogging.Log(CoderE.General, SeverityE.Info, $"Setting <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture> to \"{culture.Name}\" (LCID=0x{culture.LCID:X4})...");
+          dorronoLogging.Log(CoderE.General, SeverityE.Info, $"Setting <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture> to \"{culture.Name}\" (LCID=0x{culture.LCID:X4})...");
 
           // Remember old cultures for later.
           _defaultCulture = Thread.CurrentThread.CurrentCulture;
@@ -315,14 +313,14 @@ namespace AutoCADInterface
 
           if (_defaultCulture != null)
           {
-            imosLogging.Log(CoderE.General, SeverityE.Info, $"Previous <Thread.CurrentThread.CurrentCulture> is \"{_defaultCulture.Name}\" (LCID=0x{_defaultCulture.LCID:X4})");
+            dorronoLogging.Log(CoderE.General, SeverityE.Info, $"Previous <Thread.CurrentThread.CurrentCulture> is \"{_defaultCulture.Name}\" (LCID=0x{_defaultCulture.LCID:X4})");
 
             neuCulture.NumberFormat = _defaultCulture.NumberFormat;
             neuCulture.DateTimeFormat = _defaultCulture.DateTimeFormat;
           }
           if (_defaultUICulture != null)
           {
-            imosLogging.Log(CoderE.General, SeverityE.Info, $"Previous <Thread.CurrentThread.CurrentUICulture> is \"{_defaultUICulture.Name}\" (LCID=0x{_defaultUICulture.LCID:X4})");
+            dorronoLogging.Log(CoderE.General, SeverityE.Info, $"Previous <Thread.CurrentThread.CurrentUICulture> is \"{_defaultUICulture.Name}\" (LCID=0x{_defaultUICulture.LCID:X4})");
 
             neuUICulture.NumberFormat = _defaultUICulture.NumberFormat;
             neuUICulture.DateTimeFormat = _defaultUICulture.DateTimeFormat;
@@ -336,7 +334,7 @@ namespace AutoCADInterface
       }
       else
       {
-        imosLogging.Log(CoderE.General, SeverityE.Error, "Can't get <IMSGFile> --> can't set <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture>!");
+        dorronoLogging.Log(CoderE.General, SeverityE.Error, "Can't get <IMSGFile> --> can't set <Thread.CurrentThread.CurrentCulture> and <Thread.CurrentThread.CurrentUICulture>!");
       }
     }
 
@@ -344,12 +342,12 @@ namespace AutoCADInterface
     {
       if (_defaultCulture != null)
       {
-        imosLogging.Log(CoderE.General, SeverityE.Info, $"Setting <Thread.CurrentThread.CurrentCulture> back to \"{_defaultCulture.Name}\" (LCID=0x{_defaultCulture.LCID:X4})");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, $"Setting <Thread.CurrentThread.CurrentCulture> back to \"{_defaultCulture.Name}\" (LCID=0x{_defaultCulture.LCID:X4})");
         Thread.CurrentThread.CurrentCulture = _defaultCulture;
       }
       if (_defaultUICulture != null)
       {
-        imosLogging.Log(CoderE.General, SeverityE.Info, $"Setting <Thread.CurrentThread.CurrentUICulture> back to \"{_defaultUICulture.Name}\" (LCID=0x{_defaultUICulture.LCID:X4})");
+        dorronoLogging.Log(CoderE.General, SeverityE.Info, $"Setting <Thread.CurrentThread.CurrentUICulture> back to \"{_defaultUICulture.Name}\" (LCID=0x{_defaultUICulture.LCID:X4})");
         Thread.CurrentThread.CurrentUICulture = _defaultUICulture;
       }
     }
@@ -364,7 +362,7 @@ namespace AutoCADInterface
     public bool? GetMainViewModel_PinnedStatus()
     {
       bool? items = null;
-      if (imosLogging.CheckBool(_mainViewModel != null, CoderE.General, SeverityE.Error, "ElementManagerWindowViewModel.MainViewModel_PinnedStatus.get: _mainViewModel == null"))
+      if (dorronoLogging.CheckBool(_mainViewModel != null, CoderE.General, SeverityE.Error, "ElementManagerWindowViewModel.MainViewModel_PinnedStatus.get: _mainViewModel == null"))
       {
         items = _mainViewModel.PinnedStatus;
       }
@@ -373,7 +371,7 @@ namespace AutoCADInterface
 
     public void SetMainViewModel_PinnedStatus(bool value)
     {
-      if (imosLogging.CheckBool(_mainViewModel != null, CoderE.General, SeverityE.Error, "ElementManagerWindowViewModel.MainViewModel_PinnedStatus.set: _mainViewModel == null"))
+      if (dorronoLogging.CheckBool(_mainViewModel != null, CoderE.General, SeverityE.Error, "ElementManagerWindowViewModel.MainViewModel_PinnedStatus.set: _mainViewModel == null"))
       {
         _mainViewModel.PinnedStatus = value;
       }
@@ -451,7 +449,7 @@ namespace AutoCADInterface
       }
       catch (Exception exc)
       {
-        imosLogging.ImosLog.Log(CoderE.General, exc, null);
+        dorronoLogging.ImosLog.Log(CoderE.General, exc, null);
       }
     }
 
@@ -503,7 +501,7 @@ namespace AutoCADInterface
       }
       catch (Exception exc)
       {
-        imosLogging.ImosLog.Log(CoderE.General, exc, null);
+        dorronoLogging.ImosLog.Log(CoderE.General, exc, null);
       }
     }
 
@@ -567,7 +565,7 @@ namespace AutoCADInterface
       }
       catch (Exception exc)
       {
-        imosLogging.Log(CoderE.General, exc, null);
+        dorronoLogging.Log(CoderE.General, exc, null);
       }
       return retVal;
     }

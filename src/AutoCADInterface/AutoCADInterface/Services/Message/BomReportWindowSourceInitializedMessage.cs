@@ -1,4 +1,4 @@
-using imos.MVVMHelper;
+using dorrono.MVVMHelper;
 
 namespace AutoCADInterface.Services.Message
 {

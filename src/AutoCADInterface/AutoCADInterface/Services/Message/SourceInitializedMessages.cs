@@ -1,0 +1,14 @@
+namespace AutoCADInterface.Services.Message
+{
+    public interface IBomReportWindowSourceInitializedMessage
+    {
+    }
+
+    public interface ICutlistWindowSourceInitializedMessage
+    {
+    }
+
+    public interface IOrderDataWndSourceInitializedMessage
+    {
+    }
+}

@@ -1,0 +1,48 @@
+// Replacement of the vendor's licence manager, settings store and command channel; plain stand-ins where noted.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using dorrono.Base;
+
+namespace dorrono.LicenseManager
+{
+    // Plain stand-in of the vendor's licence manager: it refuses.
+    public static class LicenseManagerController
+    {
+        public static void InitAndStartup(Dictionary<string, object> parameters, Dictionary<string, object> results)
+        {
+            dorronoLogging.Log(CoderE.General, SeverityE.Error, "LicenseManagerController.InitAndStartup: no licence server, licence refused");
+        }
+
+        public static void InitBaseServices()
+        {
+        }
+    }
+}
+
+namespace dorrono.Settings.Constraints
+{
+    public interface ISettingsStore
+    {
+    }
+}
+
+namespace dorrono.Settings
+{
+    public class SettingsStore : dorrono.Settings.Constraints.ISettingsStore
+    {
+        public ApplicationSettingsBase Settings { get; private set; }
+
+        public SettingsStore(ApplicationSettingsBase settings)
+        {
+            Settings = settings;
+        }
+    }
+}
+
+namespace dorronoLibrary.dorrono.Translation.Constraints
+{
+    public interface IEnumLocalizer
+    {
+    }
+}
