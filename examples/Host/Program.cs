@@ -53,7 +53,7 @@ while ((line = Console.ReadLine()) != null)
     }
     catch (TargetInvocationException exc)
     {
-        Console.WriteLine($"{method.Name} !! {exc.InnerException.GetType().Name}: {exc.InnerException.Message}");
+        Console.WriteLine($"{method.Name} !! {exc.InnerException.GetType().Name}: {Format(exc.InnerException.Message.Trim())}");
     }
 }
 

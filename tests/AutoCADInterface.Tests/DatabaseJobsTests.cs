@@ -18,7 +18,7 @@ namespace AutoCADInterface.Tests
             Assert.Equal(1, commands.ConnectToDatabase(TestDatabase.Server, TestDatabase.Name, TestDatabase.User, TestDatabase.Password, "0"));
             Assert.Equal(TestDatabase.User, ServiceLocator.Resolve<ISQLConnect>().SelectSystemUser());
 
-            Assert.Equal(1, commands.ConnectToDatabase(TestDatabase.Server, TestDatabase.Name, "", "", "1"));
+            Assert.Equal(1, commands.ConnectToDatabase(TestDatabase.Socket, TestDatabase.Name, "", "", "1"));
             Assert.Equal(Environment.UserName, ServiceLocator.Resolve<ISQLConnect>().SelectSystemUser());
         }
 

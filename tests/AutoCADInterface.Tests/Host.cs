@@ -52,6 +52,7 @@ namespace AutoCADInterface.Tests
         public static string Name = Environment.GetEnvironmentVariable("DORRONO_TEST_DATABASE") ?? "dorrono_test";
         public static string User = Environment.GetEnvironmentVariable("DORRONO_TEST_USER") ?? "dorrono";
         public static string Password = Environment.GetEnvironmentVariable("DORRONO_TEST_PASSWORD") ?? "dorrono";
+        public static string Socket = Environment.GetEnvironmentVariable("DORRONO_TEST_SOCKET") ?? "/var/run/postgresql";
 
         public static string Ini
         {

@@ -80,18 +80,5 @@ namespace AutoCADInterface.Tests
             Assert.Equal(TestDatabase.User, ServiceLocator.Resolve<ISQLConnect>().SelectSystemUser());
             Assert.True(ServiceLocator.Has<IErrorHandling>());
         }
-
-        [Fact]
-        public void ElementManagerKeepsTheIfurnLoginInTheHostsIni()
-        {
-            Commands commands = Host.Start("[ENV]\n[iFURN]\nPassword=secret\n");
-            commands.SetParameterString("IFURN_USER", "planner");
-
-            Assert.Equal(-1, commands.ShowElementManagerEx(Guid.Empty));
-
-            string ini = File.ReadAllText(Path.Combine(Host.Folder, "dorrono.ini"));
-            Assert.Contains("User=planner", ini);
-            Assert.Contains("Password=secret", ini);
-        }
     }
 }

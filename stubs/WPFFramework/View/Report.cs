@@ -76,7 +76,7 @@ namespace WPFFramework.ViewModel.Report
             Button ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(8) };
             ok.Click += (sender, e) => SendCommand(_mode, _preselection.ToList());
             Button cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 80, Margin = new Thickness(8) };
-            cancel.Click += (sender, e) => SendCommand(0, new List<string>());
+            cancel.Click += (sender, e) => Window.GetWindow(view).Close();
             StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
             buttons.Children.Add(ok);
             buttons.Children.Add(cancel);

@@ -15,10 +15,12 @@ namespace ElementManagerControl.Services.Message
     {
     }
 
+    public class FavoriteWindowSourceInitializedMessage : IFavoriteWindowSourceInitializedMessage
+    {
+    }
+
     public interface ISelectedHierarchyItemMessage
     {
-        SelectedObjItemType SelectedItem { get; }
-        bool FromExternalCall { get; }
     }
 
     public class SelectedHierarchyItemMessage : ISelectedHierarchyItemMessage

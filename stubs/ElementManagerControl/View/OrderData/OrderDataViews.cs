@@ -1,5 +1,8 @@
 // Plain stand-in of the vendor's order data and favourite principle windows: an OK and a Cancel button that set the dialog result.
+using System;
 using System.Windows;
+using dorrono.MVVMHelper;
+using ElementManagerControl.Services.Message;
 using System.Windows.Controls;
 
 namespace ElementManagerControl.View.OrderData
@@ -19,6 +22,16 @@ namespace ElementManagerControl.View.OrderData
         {
             Title = "Favorite principle";
             OkCancelButtons.AddTo(this);
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            IMessageBroker messageBroker;
+            if (ServiceLocator.TryResolve(out messageBroker))
+            {
+                messageBroker.TryReceive<IFavoriteWindowSourceInitializedMessage>(new FavoriteWindowSourceInitializedMessage());
+            }
         }
     }
 
