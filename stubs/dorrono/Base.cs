@@ -35,11 +35,6 @@ namespace dorrono.Base
 
         public static int StartLogging { get; set; }
 
-        public static string LogFilePath
-        {
-            get { return Path.Combine(Path.GetTempPath(), FileName + ".log"); }
-        }
-
         public static void Log(CoderE code, SeverityE severity, string message)
         {
             string line = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2}: {3}{4}", DateTime.Now, code, severity, message, Environment.NewLine);
@@ -47,7 +42,7 @@ namespace dorrono.Base
             {
                 try
                 {
-                    File.AppendAllText(LogFilePath, line);
+                    File.AppendAllText(Path.Combine(Path.GetTempPath(), FileName + ".log"), line);
                 }
                 catch (IOException)
                 {

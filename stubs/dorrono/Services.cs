@@ -31,11 +31,11 @@ namespace dorrono.Settings
 {
     public class SettingsStore : dorrono.Settings.Constraints.ISettingsStore
     {
-        public ApplicationSettingsBase Settings { get; private set; }
+        private readonly ApplicationSettingsBase _settings;
 
         public SettingsStore(ApplicationSettingsBase settings)
         {
-            Settings = settings;
+            _settings = settings;
         }
     }
 }

@@ -110,7 +110,7 @@ namespace AutoCADInterface.Tests
 
             Assert.Equal(-1, commands.CalculateOrder("O10", 10));
             Assert.Equal(0L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
-            Assert.Contains("HardlockFeatureId.FID_KALKULATION not present!", System.IO.File.ReadAllText(dorrono.Base.dorronoLogging.LogFilePath));
+            Assert.Contains("HardlockFeatureId.FID_KALKULATION not present!", System.IO.File.ReadAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ElementManager.log")));
         }
     }
 }
