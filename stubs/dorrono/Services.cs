@@ -1,4 +1,4 @@
-// Replacement of the vendor's licence manager, settings store and command channel; plain stand-ins where noted.
+// Replacement of the vendor's settings store and enum localizer interface; the licence manager is a plain stand-in that refuses.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
