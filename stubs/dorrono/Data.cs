@@ -60,7 +60,7 @@ namespace dorrono.Data
         }
     }
 
-    internal static class DataHelper
+    public static class DataHelper
     {
         private static readonly Regex _identifier = new Regex("^[A-Za-z_][A-Za-z0-9_]*(\\.[A-Za-z_][A-Za-z0-9_]*)?$");
 

@@ -22,7 +22,7 @@ namespace dorronoLibrary.dorrono.Base
         private const int ResultOffset = 5;
         private static readonly object _lock = new object();
 
-        public static string FilePath
+        private static string FilePath
         {
             get { return Path.Combine(Path.GetTempPath(), "dorronoMMFCommandInterface.mmf"); }
         }

@@ -1,4 +1,5 @@
 // Plain stand-in of the vendor's ElementManagerControl.HelperClassen: control settings and splitter values kept as given, the enum converter, the favourite and data lists.
+using System;
 using dorrono.MVVMHelper;
 using EnumShare;
 
@@ -38,23 +39,9 @@ namespace ElementManagerControl.HelperClassen
     {
         public static SelectedObjItemType SelectedItemTypeByFolderItemType(FolderItemType folderItemType)
         {
-            switch (folderItemType)
-            {
-                case FolderItemType.Article:
-                    return SelectedObjItemType.Article;
-                case FolderItemType.Component:
-                    return SelectedObjItemType.Component;
-                case FolderItemType.Material:
-                    return SelectedObjItemType.Material;
-                case FolderItemType.Surface:
-                    return SelectedObjItemType.Surface;
-                case FolderItemType.Profile:
-                    return SelectedObjItemType.Profile;
-                case FolderItemType.Fitting:
-                    return SelectedObjItemType.Fitting;
-                default:
-                    return SelectedObjItemType.None;
-            }
+            SelectedObjItemType selectedItemType;
+            // each kind has the same name in both enums
+            return Enum.IsDefined(typeof(FolderItemType), folderItemType) && Enum.TryParse(folderItemType.ToString(), out selectedItemType) ? selectedItemType : SelectedObjItemType.None;
         }
     }
 

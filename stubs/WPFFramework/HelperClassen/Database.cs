@@ -12,24 +12,6 @@ using WPFFramework.Model.Calculation;
 
 namespace WPFFramework.HelperClassen.Database
 {
-    internal static class Db
-    {
-        public static NpgsqlConnection GetConnection(ISQLConnect sqlConnect)
-        {
-            NpgsqlConnection connection = (sqlConnect as SQLConnect)?.Connection;
-            if (connection == null)
-            {
-                throw new InvalidOperationException("No database connection");
-            }
-            return connection;
-        }
-
-        public static int[] GetOrderIds(ProadminCollection collection)
-        {
-            return collection.GetimosDataCollection().Select(order => order.ID).ToArray();
-        }
-    }
-
     public class DatabaseHelper
     {
         private readonly ISQLConnect _sqlConnect;
@@ -42,7 +24,7 @@ namespace WPFFramework.HelperClassen.Database
         // USERS.CALCPRINCIPLE of that user, or an empty string.
         public string GetUserCalcPrinciple(string user)
         {
-            using (NpgsqlCommand command = new NpgsqlCommand("SELECT CALCPRINCIPLE FROM USERS WHERE NAME = @name", Db.GetConnection(_sqlConnect)))
+            using (NpgsqlCommand command = new NpgsqlCommand("SELECT CALCPRINCIPLE FROM USERS WHERE NAME = @name", DataHelper.GetConnection(_sqlConnect)))
             {
                 command.Parameters.AddWithValue("name", (object)user ?? DBNull.Value);
                 return command.ExecuteScalar() as string ?? string.Empty;
@@ -60,7 +42,7 @@ namespace WPFFramework.HelperClassen.Database
             }
 
             string sql = "UPDATE ORDERRANGE SET NEXTNUMBER = NEXTNUMBER + 1 WHERE ID = @id AND NEXTNUMBER <= LASTNUMBER RETURNING PREFIX, NEXTNUMBER - 1";
-            using (NpgsqlCommand command = new NpgsqlCommand(sql, Db.GetConnection(_sqlConnect)))
+            using (NpgsqlCommand command = new NpgsqlCommand(sql, DataHelper.GetConnection(_sqlConnect)))
             {
                 command.Parameters.AddWithValue("id", id);
                 using (NpgsqlDataReader reader = command.ExecuteReader())
@@ -79,9 +61,9 @@ namespace WPFFramework.HelperClassen.Database
         // Clears CHECKFLAG of the collection's orders; returns the number of orders changed.
         public int ResetTheOrderCheckFlag(ProadminCollection collection)
         {
-            using (NpgsqlCommand command = new NpgsqlCommand("UPDATE PROADMIN SET CHECKFLAG = 0 WHERE ID = ANY(@ids)", Db.GetConnection(_sqlConnect)))
+            using (NpgsqlCommand command = new NpgsqlCommand("UPDATE PROADMIN SET CHECKFLAG = 0 WHERE ID = ANY(@ids)", DataHelper.GetConnection(_sqlConnect)))
             {
-                command.Parameters.AddWithValue("ids", Db.GetOrderIds(collection));
+                command.Parameters.AddWithValue("ids", collection.GetimosDataCollection().Select(order => order.ID).ToArray());
                 int rows = command.ExecuteNonQuery();
                 foreach (Proadmin order in collection.GetimosDataCollection().Cast<Proadmin>())
                 {
@@ -94,7 +76,7 @@ namespace WPFFramework.HelperClassen.Database
         // Deletes the CMS incidents of that order; returns their number.
         public int DeleteDependingIncidentOrderObjects(string orderName, int orderId)
         {
-            using (NpgsqlCommand command = new NpgsqlCommand("DELETE FROM CMSINCIDENT WHERE ORDER_ID = @id", Db.GetConnection(_sqlConnect)))
+            using (NpgsqlCommand command = new NpgsqlCommand("DELETE FROM CMSINCIDENT WHERE ORDER_ID = @id", DataHelper.GetConnection(_sqlConnect)))
             {
                 command.Parameters.AddWithValue("id", orderId);
                 int rows = command.ExecuteNonQuery();
@@ -113,8 +95,6 @@ namespace WPFFramework.HelperClassen.Database
 
 namespace WPFFramework.HelperClassen.Calculation
 {
-    using WPFFramework.HelperClassen.Database;
-
     public class IncidentDatabaseHelper
     {
         private readonly ISQLConnect _sqlConnect;
@@ -128,7 +108,7 @@ namespace WPFFramework.HelperClassen.Calculation
         // The picture path and the flags are not used here.
         public int CheckAllOrdersForNewElements(ProadminCollection collection, string picturePath, bool firstFlag, bool calculationAvailable, bool noPlan, string userCalcPrinciple, bool lastFlag)
         {
-            NpgsqlConnection connection = Db.GetConnection(_sqlConnect);
+            NpgsqlConnection connection = DataHelper.GetConnection(_sqlConnect);
             int recorded = 0;
             using (NpgsqlTransaction transaction = connection.BeginTransaction())
             {
@@ -166,7 +146,7 @@ namespace WPFFramework.HelperClassen.Calculation
         public int CheckForCorruptedData()
         {
             string sql = "DELETE FROM CMSINCIDENT WHERE NOT EXISTS (SELECT 1 FROM PROADMIN WHERE PROADMIN.ID = CMSINCIDENT.ORDER_ID)";
-            using (NpgsqlCommand command = new NpgsqlCommand(sql, Db.GetConnection(_sqlConnect)))
+            using (NpgsqlCommand command = new NpgsqlCommand(sql, DataHelper.GetConnection(_sqlConnect)))
             {
                 int rows = command.ExecuteNonQuery();
                 dorronoLogging.Log(CoderE.General, SeverityE.Info, string.Format(CultureInfo.InvariantCulture, "IncidentDatabaseHelper.CheckForCorruptedData: {0} incidents without order deleted", rows));

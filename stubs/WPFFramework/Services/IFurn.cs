@@ -1,7 +1,6 @@
 // Plain stand-in of the vendor's iFURN web service client and its connector window (the service can't be reached).
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using dorrono.Base;
 using dorrono.MVVMHelper;
 using WPFFramework.ViewModel.iFurn;
@@ -50,15 +49,7 @@ namespace WPFFramework.View.iFurn
         public iFurnConnectorView()
         {
             Title = "iFURN";
-            SizeToContent = SizeToContent.WidthAndHeight;
-            Button ok = new Button { Content = "OK", IsDefault = true, MinWidth = 80, Margin = new Thickness(8) };
-            ok.Click += (sender, e) => DialogResult = true;
-            Button cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 80, Margin = new Thickness(8) };
-            cancel.Click += (sender, e) => DialogResult = false;
-            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            buttons.Children.Add(ok);
-            buttons.Children.Add(cancel);
-            Content = buttons;
+            OkCancelButtons.AddTo(this);
         }
     }
 }

@@ -22,12 +22,17 @@ namespace WPFFramework.Services
                 {
                     inSection = string.Equals(line.Trim('[', ']'), section, StringComparison.OrdinalIgnoreCase);
                 }
-                else if (inSection && (line.IndexOf('=') > 0) && string.Equals(line.Substring(0, line.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase))
+                else if (inSection && IsKey(line, key))
                 {
                     return line.Substring(line.IndexOf('=') + 1).Trim();
                 }
             }
             return null;
+        }
+
+        private static bool IsKey(string line, string key)
+        {
+            return (line.IndexOf('=') > 0) && string.Equals(line.Substring(0, line.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase);
         }
 
         public static void Write(string path, string section, string key, string value)
@@ -50,7 +55,7 @@ namespace WPFFramework.Services
                 }
                 else if (sectionEnd >= 0)
                 {
-                    if ((line.IndexOf('=') > 0) && string.Equals(line.Substring(0, line.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase))
+                    if (IsKey(line, key))
                     {
                         lines[i] = key + "=" + value;
                         File.WriteAllLines(path, lines);

@@ -3,7 +3,7 @@ using System;
 using System.Windows;
 using dorrono.MVVMHelper;
 using ElementManagerControl.Services.Message;
-using System.Windows.Controls;
+using WPFFramework.View;
 
 namespace ElementManagerControl.View.OrderData
 {
@@ -32,23 +32,6 @@ namespace ElementManagerControl.View.OrderData
             {
                 messageBroker.TryReceive<IFavoriteWindowSourceInitializedMessage>(new FavoriteWindowSourceInitializedMessage());
             }
-        }
-    }
-
-    internal static class OkCancelButtons
-    {
-        public static void AddTo(Window window)
-        {
-            Button ok = new Button { Content = "OK", IsDefault = true, MinWidth = 75, Margin = new Thickness(4) };
-            ok.Click += (sender, e) => window.DialogResult = true;
-            Button cancel = new Button { Content = "Cancel", IsCancel = true, MinWidth = 75, Margin = new Thickness(4) };
-            cancel.Click += (sender, e) => window.DialogResult = false;
-
-            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            buttons.Children.Add(ok);
-            buttons.Children.Add(cancel);
-            window.Content = buttons;
-            window.SizeToContent = SizeToContent.WidthAndHeight;
         }
     }
 }
