@@ -37,18 +37,9 @@ namespace dorrono.Data
             }
 
             NpgsqlConnection connection = new NpgsqlConnection(builder.ConnectionString);
-            try
-            {
-                connection.Open();
-                Connection = connection;
-                dorronoLogging.Log(CoderE.General, SeverityE.Info, string.Format(CultureInfo.InvariantCulture, "SQLConnect.Connect: connected to database {0} on {1}", database, server));
-            }
-            catch (Exception exc)
-            {
-                connection.Dispose();
-                Connection = null;
-                dorronoLogging.Log(CoderE.General, exc, string.Format(CultureInfo.InvariantCulture, "SQLConnect.Connect: no connection to database {0} on {1}", database, server));
-            }
+            connection.Open();
+            Connection = connection;
+            dorronoLogging.Log(CoderE.General, SeverityE.Info, string.Format(CultureInfo.InvariantCulture, "SQLConnect.Connect: connected to database {0} on {1}", database, server));
         }
 
         public string SelectSystemUser()

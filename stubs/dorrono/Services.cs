@@ -1,4 +1,4 @@
-// Replacement of the vendor's settings store and enum localizer interface; the licence manager is a plain stand-in that refuses.
+// Plain stand-ins of the vendor's settings store (it only keeps the settings it is given), its enum localizer interface and its licence manager (it refuses).
 using System;
 using System.Collections.Generic;
 using System.Configuration;

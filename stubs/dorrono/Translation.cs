@@ -91,11 +91,13 @@ namespace dorrono.Translation
 
         public CultureInfo GetCultureInfo()
         {
+            // The vendor's code for German; .NET names it de/deu.
+            string language = string.Equals(_language, "GER", StringComparison.OrdinalIgnoreCase) ? "de" : _language;
             return CultureInfo.GetCultures(CultureTypes.NeutralCultures).Concat(CultureInfo.GetCultures(CultureTypes.SpecificCultures))
-                .FirstOrDefault(culture => !string.IsNullOrEmpty(_language) && culture != CultureInfo.InvariantCulture &&
-                                           (string.Equals(culture.Name, _language, StringComparison.OrdinalIgnoreCase) ||
-                                            string.Equals(culture.ThreeLetterISOLanguageName, _language, StringComparison.OrdinalIgnoreCase) ||
-                                            string.Equals(culture.ThreeLetterWindowsLanguageName, _language, StringComparison.OrdinalIgnoreCase)));
+                .FirstOrDefault(culture => !string.IsNullOrEmpty(language) && culture != CultureInfo.InvariantCulture &&
+                                           (string.Equals(culture.Name, language, StringComparison.OrdinalIgnoreCase) ||
+                                            string.Equals(culture.ThreeLetterISOLanguageName, language, StringComparison.OrdinalIgnoreCase) ||
+                                            string.Equals(culture.ThreeLetterWindowsLanguageName, language, StringComparison.OrdinalIgnoreCase)));
         }
     }
 

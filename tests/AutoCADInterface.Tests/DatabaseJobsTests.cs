@@ -14,6 +14,8 @@ namespace AutoCADInterface.Tests
             Commands commands = TestDatabase.Start();
             Assert.Equal(0, commands.ConnectToDatabase(TestDatabase.Server, TestDatabase.Name, TestDatabase.User, "", "0"));
             Assert.False(ServiceLocator.Has<ISQLConnect>());
+            Assert.ThrowsAny<Exception>(() => commands.ConnectToDatabase(TestDatabase.Server, "nosuchdb", TestDatabase.User, TestDatabase.Password, "0"));
+            Assert.False(ServiceLocator.Has<ISQLConnect>());
 
             Assert.Equal(1, commands.ConnectToDatabase(TestDatabase.Server, TestDatabase.Name, TestDatabase.User, TestDatabase.Password, "0"));
             Assert.Equal(TestDatabase.User, ServiceLocator.Resolve<ISQLConnect>().SelectSystemUser());

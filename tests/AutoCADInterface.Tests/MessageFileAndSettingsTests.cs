@@ -36,6 +36,7 @@ namespace AutoCADInterface.Tests
 
             Assert.Equal(1, commands.LoadMsgFile(msgFile, "GER", "ENG", 1));
             Assert.Equal("[24059] Datenverwaltung", ServiceLocator.Resolve<IMSGFile>().Translate(24059, "Data management"));
+            Assert.Equal("de", ServiceLocator.Resolve<IMSGFile>().GetCultureInfo().Name);
             ElementManagerWindowViewModel.ReloadMsgFile(ServiceLocator.Resolve<IMSGFile>(), msgFile, "ENG", "", false);
             Assert.Equal("Data management", ServiceLocator.Resolve<IMSGFile>().Translate(24059, "x"));
         }

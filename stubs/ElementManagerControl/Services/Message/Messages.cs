@@ -62,3 +62,15 @@ namespace ElementManagerControl.Services.Message
     {
     }
 }
+
+namespace AutoCADInterface.Services.Message
+{
+    // Named by the plug-in, sent by the order data window.
+    public interface IOrderDataWndSourceInitializedMessage
+    {
+    }
+
+    public class OrderDataWndSourceInitializedMessage : IOrderDataWndSourceInitializedMessage
+    {
+    }
+}

@@ -2,6 +2,7 @@
 using System;
 using System.Windows;
 using dorrono.MVVMHelper;
+using AutoCADInterface.Services.Message;
 using ElementManagerControl.Services.Message;
 using WPFFramework.View;
 
@@ -13,6 +14,16 @@ namespace ElementManagerControl.View.OrderData
         {
             Title = "Order data";
             OkCancelButtons.AddTo(this);
+        }
+
+        protected override void OnSourceInitialized(EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            IMessageBroker messageBroker;
+            if (ServiceLocator.TryResolve(out messageBroker))
+            {
+                messageBroker.TryReceive<IOrderDataWndSourceInitializedMessage>(new OrderDataWndSourceInitializedMessage());
+            }
         }
     }
 

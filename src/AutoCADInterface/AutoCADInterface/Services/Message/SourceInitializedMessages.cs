@@ -7,8 +7,4 @@ namespace AutoCADInterface.Services.Message
     public interface ICutlistWindowSourceInitializedMessage
     {
     }
-
-    public interface IOrderDataWndSourceInitializedMessage
-    {
-    }
 }
