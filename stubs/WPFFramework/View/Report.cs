@@ -1,5 +1,4 @@
 // Plain stand-in of the vendor's report windows and controls (WPFFramework.View.Report, WPFFramework.ViewModel.Report).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -21,16 +20,11 @@ namespace WPFFramework.View.Report
     {
     }
 
-    public class CamReportWindowView : Window
+    public class CamReportWindowView : SourceInitializedWindow<ICamReportWindowSourceInitializedMessage>
     {
-        protected override void OnSourceInitialized(EventArgs e)
+        public CamReportWindowView()
+            : base(new CamReportWindowSourceInitializedMessage())
         {
-            base.OnSourceInitialized(e);
-            IMessageBroker messageBroker;
-            if (ServiceLocator.TryResolve(out messageBroker))
-            {
-                messageBroker.TryReceive<ICamReportWindowSourceInitializedMessage>(new CamReportWindowSourceInitializedMessage());
-            }
         }
     }
 }

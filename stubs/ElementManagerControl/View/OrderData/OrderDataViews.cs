@@ -1,48 +1,27 @@
 // Plain stand-in of the vendor's order data and favourite principle windows: an OK and a Cancel button that set the dialog result.
-using System;
-using System.Windows;
-using dorrono.MVVMHelper;
 using AutoCADInterface.Services.Message;
 using ElementManagerControl.Services.Message;
 using WPFFramework.View;
 
 namespace ElementManagerControl.View.OrderData
 {
-    public class OrderDataMainWindowView : Window
+    public class OrderDataMainWindowView : SourceInitializedWindow<IOrderDataWndSourceInitializedMessage>
     {
         public OrderDataMainWindowView()
+            : base(new OrderDataWndSourceInitializedMessage())
         {
             Title = "Order data";
             OkCancelButtons.AddTo(this);
         }
-
-        protected override void OnSourceInitialized(EventArgs e)
-        {
-            base.OnSourceInitialized(e);
-            IMessageBroker messageBroker;
-            if (ServiceLocator.TryResolve(out messageBroker))
-            {
-                messageBroker.TryReceive<IOrderDataWndSourceInitializedMessage>(new OrderDataWndSourceInitializedMessage());
-            }
-        }
     }
 
-    public class FavoritePrincipleItemSelectView : Window
+    public class FavoritePrincipleItemSelectView : SourceInitializedWindow<IFavoriteWindowSourceInitializedMessage>
     {
         public FavoritePrincipleItemSelectView()
+            : base(new FavoriteWindowSourceInitializedMessage())
         {
             Title = "Favorite principle";
             OkCancelButtons.AddTo(this);
-        }
-
-        protected override void OnSourceInitialized(EventArgs e)
-        {
-            base.OnSourceInitialized(e);
-            IMessageBroker messageBroker;
-            if (ServiceLocator.TryResolve(out messageBroker))
-            {
-                messageBroker.TryReceive<IFavoriteWindowSourceInitializedMessage>(new FavoriteWindowSourceInitializedMessage());
-            }
         }
     }
 }
