@@ -2869,14 +2869,14 @@ namespace AutoCADInterface
                 dorrono.Base.dorronoLogging.Log((dorrono.Base.CoderE)3, dorrono.Base.SeverityE.Info, "SaveCmsIncident->ReadSettings");
                 dorrono.MVVMHelper.IApplicationSettings settings = ReadApplicationSettingsFromIni();
 
+                string user = (string)settings.GetSetting("DB_USER");
+                string calcUser = string.Empty;
                 if (!dorrono.MVVMHelper.ServiceLocator.TryResolve<dorrono.Data.ISQLConnect>(out sqlConnect))
                 {
                     string server = (string)settings.GetSetting("DB_SERVER");
                     string database = (string)settings.GetSetting("DB_DATABASE");
-                    string user = (string)settings.GetSetting("DB_USER");
                     string password = (string)settings.GetSetting("DB_PASSWD");
                     string loginModeString = (string)settings.GetSetting("DB_LOGINMODE");
-                    string calcUser = string.Empty;
                     bool loginMode;
                     int loginModeValue;
                     if (int.TryParse(loginModeString, out loginModeValue))
@@ -2892,18 +2892,18 @@ namespace AutoCADInterface
                     sqlConnect = new dorrono.Data.SQLConnect();
                     sqlConnect.Connect(server, database, user, password, loginMode);
                     dorrono.MVVMHelper.ServiceLocator.Add<dorrono.Data.ISQLConnect>(sqlConnect);
-
-                    if (string.IsNullOrEmpty(user))
-                    {
-                        calcUser = sqlConnect.SelectSystemUser();
-                    }
-                    else
-                    {
-                        calcUser = user;
-                    }
-
-                    userCalcPrinciple = new WPFFramework.HelperClassen.Database.DatabaseHelper(sqlConnect).GetUserCalcPrinciple(calcUser);
                 }
+
+                if (string.IsNullOrEmpty(user))
+                {
+                    calcUser = sqlConnect.SelectSystemUser();
+                }
+                else
+                {
+                    calcUser = user;
+                }
+
+                userCalcPrinciple = new WPFFramework.HelperClassen.Database.DatabaseHelper(sqlConnect).GetUserCalcPrinciple(calcUser);
 
                 ElementManagerWindowViewModel.setUserDependingSettings(sqlConnect);
 

@@ -92,17 +92,19 @@ namespace AutoCADInterface.Tests
         [Fact]
         public void CmsIncidentIsRecordedAndRemovedForItsOrder()
         {
-            Commands commands = TestDatabase.Start("INSERT INTO PROADMIN (ID, NAME, TYPE) VALUES (10, 'O10', 173), (11, 'O11', 173);");
+            Commands commands = TestDatabase.Start("INSERT INTO PROADMIN (ID, NAME, TYPE) VALUES (10, 'O10', 173), (11, 'O11', 173), (12, 'O12', 173);"
+                + $"INSERT INTO USERS (NAME, CALCPRINCIPLE) VALUES ('{TestDatabase.User}', 'P1');");
 
             commands.SaveCmsIncident("O10", 10);
             commands.SaveCmsIncident("", 11);
             commands.SaveCmsIncident("O10", 10);
-            Assert.Equal("10", TestDatabase.Scalar("SELECT string_agg(ORDER_ID::text, ',') FROM CMSINCIDENT"));
+            commands.SaveCmsIncident("O12", 12);
+            Assert.Equal("10 P1,12 P1", TestDatabase.Scalar("SELECT string_agg(ORDER_ID || ' ' || CALCPRINCIPLE, ',' ORDER BY ORDER_ID) FROM CMSINCIDENT"));
 
             commands.DeleteCmsIncident("", 10);
-            Assert.Equal(1L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
+            Assert.Equal(2L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
             commands.DeleteCmsIncident("O10", 10);
-            Assert.Equal(0L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
+            Assert.Equal(1L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
         }
 
         [Fact]

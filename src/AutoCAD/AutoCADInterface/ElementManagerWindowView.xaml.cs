@@ -40,6 +40,7 @@ namespace AutoCADInterface
 
         protected override void OnSourceInitialized(EventArgs e)
         {
+            base.OnSourceInitialized(e);
             TimeSpanLog.TimeLog("Start ElementManagerWindowView.OnSourceInitialized(e)");
             IMessageBroker messageBroker;
             if (ServiceLocator.TryResolve<IMessageBroker>(out messageBroker))

@@ -177,6 +177,11 @@ namespace AutoCADInterface
                 this._mainViewModel = null;
             }
             ResetCulture();
+
+            if (_messageBroker != null)
+            {
+                _messageBroker.RemoveReceiver<IStartHelpMessage>(OnStartHelp);
+            }
         }
 
         #endregion

@@ -51,6 +51,7 @@ namespace AutoCADInterface
 
         protected override void OnSourceInitialized(EventArgs e)
         {
+            base.OnSourceInitialized(e);
             try
             {
                 dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowView: OnSourceInitialized(EventArgs)...");

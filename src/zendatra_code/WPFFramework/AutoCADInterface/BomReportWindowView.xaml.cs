@@ -62,6 +62,7 @@ namespace AutoCADInterface
 
     protected override void OnSourceInitialized(EventArgs e)
     {
+      base.OnSourceInitialized(e);
       try
       {
         dorronoLogging.Log(CoderE.General, SeverityE.Info, "BomReportWindowView: OnSourceInitialized(EventArgs)...");

@@ -400,6 +400,11 @@ namespace AutoCADInterface
       // Reset of default culture.
       ResetCulture();
 
+      if (_messageBroker != null)
+      {
+        _messageBroker.RemoveReceiver<IStartHelpMessage>(OnStartHelp);
+      }
+
       base.Deinitialize();
     }
 
