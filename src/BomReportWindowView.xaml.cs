@@ -36,7 +36,7 @@ namespace AutoCADInterface
         {
           uiDispatcher = new UIDispatcher();
           uiDispatcher.Dispatcher = this.Dispatcher;
-          uiDispatcher.Window = this as Window;
+          uiDispatcher.Window = this;
           ServiceLocator.Add<IUIDispatcher>(uiDispatcher);
 
           dorrono.MVVMHelper.IApplicationSettings appSettings = null;

@@ -480,7 +480,7 @@ namespace AutoCADInterface
                 WPFFramework.HelperClassen.IGuiStyle guiStyle;
                 if (dorrono.MVVMHelper.ServiceLocator.TryResolve<WPFFramework.HelperClassen.IGuiStyle>(out guiStyle))
                 {
-                    guiStyleType = (WPFFrameworkStyle.Services.GuiStyleType)guiStyle.GetGuiStyleType();
+                    guiStyleType = guiStyle.GetGuiStyleType();
                 }
 
                 Telerik.Windows.Controls.StyleManager.ApplicationTheme = new Telerik.Windows.Controls.Windows8Theme();
@@ -983,7 +983,7 @@ namespace AutoCADInterface
                 {
                     dorrono.MVVMHelper.ServiceLocator.RemoveGlobal<WPFFramework.Services.IimosAPIInterface>();
                     dorrono.MVVMHelper.ServiceLocator.AddGlobal<WPFFramework.Services.IimosAPIInterface>(genInterface);
-                    ((WPFFramework.Services.dorronoAPIInterface)genInterface).GetLocaleSettings(ref language, ref language2, ref unit, ref showMsgNumbers);
+                    genInterface.GetLocaleSettings(ref language, ref language2, ref unit, ref showMsgNumbers);
                 }
 
                 string msgFileName = cfgInterface.IniReadValue("DATA", "MSG_FILE");
@@ -1049,7 +1049,7 @@ namespace AutoCADInterface
                 }
 
                 string enableFavorites;
-                ((WPFFramework.Services.dorronoAPIInterface)genInterface).GetDorronoEnvSetting("ENABLE_FAVORITES", out enableFavorites);
+                genInterface.GetDorronoEnvSetting("ENABLE_FAVORITES", out enableFavorites);
                 int favoritesValue;
                 if (int.TryParse(enableFavorites, out favoritesValue))
                 {
@@ -2718,11 +2718,11 @@ namespace AutoCADInterface
                                         {
                                             dorrono.Data.Model.Organizer.CalcSheme articleCalcSheme = new dorrono.Data.Model.Organizer.CalcSheme(sqlConnect);
                                             dorrono.Data.WhereTemplate whereName = new dorrono.Data.WhereTemplate();
-                                            ((dorrono.Data.ParameterTemplate)whereName).ID = "NAME";
-                                            ((dorrono.Data.ParameterTemplate)whereName).Value = article.UserCalcPrinciple;
+                                            whereName.ID = "NAME";
+                                            whereName.Value = article.UserCalcPrinciple;
                                             whereName.condition = default(dorrono.Data.WhereCondition);
 
-                                            if (((dorrono.Data.DorronoDataBase)articleCalcSheme).Read(new dorrono.Data.WhereTemplate[] { whereName }) > 0)
+                                            if (articleCalcSheme.Read(new dorrono.Data.WhereTemplate[] { whereName }) > 0)
                                             {
                                                 if (articleCalcSheme.InitPriceMode == 3)
                                                 {
@@ -2757,11 +2757,11 @@ namespace AutoCADInterface
                                     {
                                         dorrono.Data.Model.Organizer.CalcSheme articleCalcSheme = new dorrono.Data.Model.Organizer.CalcSheme(sqlConnect);
                                         dorrono.Data.WhereTemplate whereName = new dorrono.Data.WhereTemplate();
-                                        ((dorrono.Data.ParameterTemplate)whereName).ID = "NAME";
-                                        ((dorrono.Data.ParameterTemplate)whereName).Value = article.UserCalcPrinciple;
+                                        whereName.ID = "NAME";
+                                        whereName.Value = article.UserCalcPrinciple;
                                         whereName.condition = default(dorrono.Data.WhereCondition);
 
-                                        if (((dorrono.Data.DorronoDataBase)articleCalcSheme).Read(new dorrono.Data.WhereTemplate[] { whereName }) > 0)
+                                        if (articleCalcSheme.Read(new dorrono.Data.WhereTemplate[] { whereName }) > 0)
                                         {
                                             if (articleCalcSheme.InitPriceMode == 3)
                                             {

@@ -31,7 +31,7 @@ namespace AutoCADInterface
         {
             TimeSpanLog.TimeLog("Start ElementManagerWindowView.Window_Loaded(sender, e)");
             WPFFramework.HelperClassen.MessageBoxHelper.RegisterOwner(this);
-            if ((this.DataContext as ElementManagerWindowViewModel) is ElementManagerWindowViewModel viewModel)
+            if (this.DataContext is ElementManagerWindowViewModel viewModel)
             {
                 viewModel.ViewLoded();
             }
