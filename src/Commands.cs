@@ -235,7 +235,7 @@ namespace AutoCADInterface
             finally
             {
                 ItemName = null;
-                ItemType = (FolderItemType)(-1);
+                ItemType = FolderItemType.None;
             }
 
             return retVal;
@@ -245,7 +245,7 @@ namespace AutoCADInterface
             try
             {
                 ItemName = null;
-                ItemType = (FolderItemType)(-1);
+                ItemType = FolderItemType.None;
                 ItemDirId = null;
                 ContentType = null;
             }
@@ -861,16 +861,16 @@ namespace AutoCADInterface
                 viewModel.SendSelectedItemMessage(ContentType.Value, ItemDirId.Value, supressUebernahme);
                 dorrono.Base.TimeSpanLog.TimeLog("End SendSelectedItemMessage(_contentType, _itemDirId)");
             }
-            else if (ItemDirId.HasValue && ItemType != (FolderItemType)(-1))
+            else if (ItemDirId.HasValue && ItemType != FolderItemType.None)
             {
                 dorrono.Base.TimeSpanLog.TimeLog("Start SendSelectedItemMessage(_itemDirId, _itemType)");
                 viewModel.SendSelectedItemMessage(ItemDirId.Value, ItemType, supressUebernahme);
                 dorrono.Base.TimeSpanLog.TimeLog("End SendSelectedItemMessage(_itemDirId, _itemType)");
             }
-            else if (ItemType == (FolderItemType)(-1))
+            else if (ItemType == FolderItemType.None)
             {
                 dorrono.Base.TimeSpanLog.TimeLog("Start SendSelectedItemMessage(NONE, Empty, NONE)");
-                viewModel.SendSelectedItemMessage(default(SelectedObjItemType), string.Empty, (FolderItemType)(-1), supressUebernahme);
+                viewModel.SendSelectedItemMessage(SelectedObjItemType.None, string.Empty, FolderItemType.None, supressUebernahme);
                 dorrono.Base.TimeSpanLog.TimeLog("End SendSelectedItemMessage(NONE, Empty, NONE)");
             }
             else
@@ -1018,19 +1018,19 @@ namespace AutoCADInterface
                 WPFFrameworkStyle.Services.GuiStyleType guiStyleType = (guiStyle != null) ? guiStyle.GetGuiStyleType() : default(WPFFrameworkStyle.Services.GuiStyleType);
                 switch (guiStyleType)
                 {
-                    case default(WPFFrameworkStyle.Services.GuiStyleType):
+                    case WPFFrameworkStyle.Services.GuiStyleType.ixStandard:
                         msgFile.AddReplacement("<PRODUCTNAME>", "iX");
                         msgFile.AddReplacement("<PRODUCTNAME_2>", "iX");
                         msgFile.AddReplacement("<COMPANY>", "dorrono AG");
                         msgFile.AddReplacement("<ORGANIZER>", "iX Organizer");
                         break;
-                    case (WPFFrameworkStyle.Services.GuiStyleType)1:
+                    case WPFFrameworkStyle.Services.GuiStyleType.ixArch:
                         msgFile.AddReplacement("<PRODUCTNAME>", "iX");
                         msgFile.AddReplacement("<PRODUCTNAME_2>", "iX");
                         msgFile.AddReplacement("<COMPANY>", "dorrono AG");
                         msgFile.AddReplacement("<ORGANIZER>", "iX Organizer");
                         break;
-                    case (WPFFrameworkStyle.Services.GuiStyleType)2:
+                    case WPFFrameworkStyle.Services.GuiStyleType.c2020:
                         msgFile.AddReplacement("<PRODUCTNAME>", "2020 Construct");
                         msgFile.AddReplacement("<PRODUCTNAME_2>", "Construct");
                         msgFile.AddReplacement("<COMPANY>", "2020");
@@ -1119,7 +1119,7 @@ namespace AutoCADInterface
                 viewModel.OnCloseWindowOk += viewModel_OnCloseWindowOk;
                 viewModel.OnCloseWindowCancel += viewModel_OnCloseWindowCancel;
 
-                if (!string.IsNullOrEmpty(ItemName) && ItemType != (FolderItemType)(-1))
+                if (!string.IsNullOrEmpty(ItemName) && ItemType != FolderItemType.None)
                 {
                     viewModel.SendSelectedItemMessage(ItemName, ItemType, false);
                 }
