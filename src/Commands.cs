@@ -2513,13 +2513,13 @@ namespace AutoCADInterface
 
                     WPFFramework.ViewModel.iFurn.WebConnect webConnect = new WPFFramework.ViewModel.iFurn.WebConnect();
                     WPFFramework.Services.IFurn.IFurnConnectHandler connectHandler = new WPFFramework.Services.IFurn.IFurnConnectHandler(webConnect, xmlFilePath, settings, dorronoInterface);
-                    new WPFFramework.Services.IFurn.IFurnService(webConnect, connectHandler, "Deprecated").Start(supplier, true, (exRes, res2) =>
+                    new WPFFramework.Services.IFurn.IFurnService(webConnect, connectHandler, "Deprecated").Start(supplier, true, (exRes, success) =>
                     {
                         if (exRes != null)
                         {
                             dorrono.Base.dorronoLogging.Log((dorrono.Base.CoderE)11, exRes, "Commands.StartIfurn() " + exRes.Message);
                         }
-                        dorrono.Base.dorronoLogging.LogFmt((dorrono.Base.CoderE)11, dorrono.Base.SeverityE.Info, "Commands.StartIfurn() END: {0}", res2 ? "Sucess" : "Abort");
+                        dorrono.Base.dorronoLogging.LogFmt((dorrono.Base.CoderE)11, dorrono.Base.SeverityE.Info, "Commands.StartIfurn() END: {0}", success ? "Sucess" : "Abort");
                     });
                 }
             }
@@ -3478,13 +3478,13 @@ namespace AutoCADInterface
                 }
 
 
-                string strValue2;
+                string strValue_ENABLE_FAVORITES;
 
                 // ENABLE_FAVORITES
-                if (dorronoInterface.GetDorronoEnvSetting("ENABLE_FAVORITES", out strValue2) >= 0)
+                if (dorronoInterface.GetDorronoEnvSetting("ENABLE_FAVORITES", out strValue_ENABLE_FAVORITES) >= 0)
                 {
                     int intValue;
-                    if (int.TryParse(strValue2, out intValue))
+                    if (int.TryParse(strValue_ENABLE_FAVORITES, out intValue))
                     {
                         applicationSettings.SetSetting("ENABLE_FAVORITES", intValue > 0);
                     }
@@ -3530,11 +3530,11 @@ namespace AutoCADInterface
                     applicationSettings.SetSetting("CONFIGPATH", cfgPath);
                 }
                 // ILLEGAL_CHARACTERS
-                string strValue3 = string.Empty;
-                if (dorronoInterface.GetDorronoEnvSetting("ILLEGAL_CHARACTERS", out strValue3) >= 0)
+                string strValue_ILLEGAL_CHARACTERS = string.Empty;
+                if (dorronoInterface.GetDorronoEnvSetting("ILLEGAL_CHARACTERS", out strValue_ILLEGAL_CHARACTERS) >= 0)
                 {
-                    applicationSettings.SetSetting("ILLEGAL_CHARACTERS", strValue3);
-                    applicationSettings.SetSetting("ILLEGAL_ORDER_CHARACTERS", strValue3);
+                    applicationSettings.SetSetting("ILLEGAL_CHARACTERS", strValue_ILLEGAL_CHARACTERS);
+                    applicationSettings.SetSetting("ILLEGAL_ORDER_CHARACTERS", strValue_ILLEGAL_CHARACTERS);
                 }
                 // LOG_FROM_SEVERITY
                 string strValue_LOG_FROM_SEVERITY = string.Empty;
@@ -3597,82 +3597,82 @@ namespace AutoCADInterface
                 }
 
                 // ARTIKELINFO1-19
-                string iniValue_ARTIKELINFONAME_1 = string.Empty;
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_1", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                string iniValue_ARTIKELINFONAME = string.Empty;
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_1", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_1", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_1", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_2", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_2", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_2", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_2", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_3", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_3", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_3", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_3", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_4", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_4", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_4", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_4", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_5", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_5", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_5", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_5", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_6", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_6", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_6", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_6", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_7", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_7", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_7", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_7", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_8", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_8", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_8", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_8", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_9", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_9", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_9", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_9", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_10", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_10", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_10", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_10", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_11", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_11", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_11", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_11", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_12", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_12", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_12", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_12", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_13", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_13", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_13", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_13", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_14", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_14", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_14", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_14", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_15", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_15", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_15", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_15", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_16", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_16", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_16", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_16", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_17", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_17", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_17", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_17", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_18", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_18", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_18", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_18", iniValue_ARTIKELINFONAME);
                 }
-                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_19", "", out iniValue_ARTIKELINFONAME_1) > 0)
+                if (dorronoInterface.GetDorronoIniSetting("DORRONO-SETTINGS", "ARTIKELINFONAME_19", "", out iniValue_ARTIKELINFONAME) > 0)
                 {
-                    applicationSettings.SetSetting("ARTIKELINFONAME_19", iniValue_ARTIKELINFONAME_1);
+                    applicationSettings.SetSetting("ARTIKELINFONAME_19", iniValue_ARTIKELINFONAME);
                 }
 
                 string strValue_SQL_CONNECTION_COMPATIBLE = string.Empty;

@@ -361,12 +361,12 @@ namespace AutoCADInterface
 
     public bool? GetMainViewModel_PinnedStatus()
     {
-      bool? items = null;
+      bool? pinnedStatus = null;
       if (dorronoLogging.CheckBool(_mainViewModel != null, CoderE.General, SeverityE.Error, "ElementManagerWindowViewModel.MainViewModel_PinnedStatus.get: _mainViewModel == null"))
       {
-        items = _mainViewModel.PinnedStatus;
+        pinnedStatus = _mainViewModel.PinnedStatus;
       }
-      return items;
+      return pinnedStatus;
     }
 
     public void SetMainViewModel_PinnedStatus(bool value)

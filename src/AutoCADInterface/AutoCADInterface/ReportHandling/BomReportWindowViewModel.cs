@@ -34,7 +34,7 @@ namespace AutoCADInterface
         {
             #region init
 
-            BomlistParameters _bomlistParameters = new BomlistParameters();
+            BomlistParameters bomlistParameters = new BomlistParameters();
             ServiceLocator.TryResolve(out _msgFile);
             #endregion
             #region getExistingInfos
@@ -124,11 +124,11 @@ namespace AutoCADInterface
 
                 #endregion
 
-                _bomlistParameters.CurrentOrder = string.IsNullOrWhiteSpace(currentOrder) ? string.Empty : currentOrder;
-                _bomlistParameters.CurrentOrderList = new ObservableCollection<Proadmin>();
-                _bomlistParameters.CurrentOrderList.Add(current);
-                _bomlistParameters.ProjectID = 0;
-                _bomlistParameters.ImosFlag = true;
+                bomlistParameters.CurrentOrder = string.IsNullOrWhiteSpace(currentOrder) ? string.Empty : currentOrder;
+                bomlistParameters.CurrentOrderList = new ObservableCollection<Proadmin>();
+                bomlistParameters.CurrentOrderList.Add(current);
+                bomlistParameters.ProjectID = 0;
+                bomlistParameters.ImosFlag = true;
 
             }
             #endregion
@@ -143,7 +143,7 @@ namespace AutoCADInterface
 
             dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Before creating ReportControlViewModel");
 
-            _mainViewModel = new ReportControlViewModel { BomlistParameters = _bomlistParameters };
+            _mainViewModel = new ReportControlViewModel { BomlistParameters = bomlistParameters };
 
             dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): After creating ReportControlViewModel");
 
@@ -151,12 +151,12 @@ namespace AutoCADInterface
 
             dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Before creating ReportControlView");
 
-            ReportControlView reporttView = new ReportControlView();
-            reporttView.DataContext = _mainViewModel;
+            ReportControlView reportView = new ReportControlView();
+            reportView.DataContext = _mainViewModel;
 
             dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): After creating and assigning ReportControlView");
 
-            SnapIn = reporttView;
+            SnapIn = reportView;
             OnPropertyChanged(() => SnapIn);
 
             dorronoLogging.Log(CoderE.AUTOCADINTERFACE, SeverityE.TRACE, "BomReportWindowViewModel.BomReportWindowViewModel(): Constructor complete.");
