@@ -44,10 +44,10 @@ namespace AutoCADInterface
             {
                 try
                 {
-                    var obj = AppDomain.CurrentDomain.GetAssemblies();
-                    if (obj != null)
+                    var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                    if (assemblies != null)
                     {
-                        retValue = obj.Single(item =>
+                        retValue = assemblies.Single(item =>
                         {
                             var itemName = item.GetName();
                             return itemName != null && itemName.Name.Equals(name);

@@ -54,8 +54,8 @@ namespace AutoCADInterface
                     var pass = (string)appSettings.GetSetting("DB_PASSWD");
                     
                     bool integratedSecurity = false;
-                    if (TryParseInvariantCulture((string)(appSettings.GetSetting("DB_LOGINMODE")), out int loginMode))
-                        integratedSecurity = loginMode > 0 ? true : false;
+                    if (TryParseInvariantCulture((string)appSettings.GetSetting("DB_LOGINMODE"), out int loginMode))
+                        integratedSecurity = loginMode > 0;
 
                     connectedSql = new SQLConnect();
                     connectedSql.Connect(server, database, user, pass, integratedSecurity);

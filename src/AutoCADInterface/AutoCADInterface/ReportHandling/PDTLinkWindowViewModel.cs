@@ -50,8 +50,8 @@ namespace AutoCADInterface
                     var user = (string)appSettings.GetSetting("DB_USER");
                     var pass = (string)appSettings.GetSetting("DB_PASSWD");
                     bool integratedSecurity = false;
-                    if (TryParseInvariantCulture((string)(appSettings.GetSetting("DB_LOGINMODE")), out int loginMode))
-                        integratedSecurity = loginMode > 0 ? true : false;
+                    if (TryParseInvariantCulture((string)appSettings.GetSetting("DB_LOGINMODE"), out int loginMode))
+                        integratedSecurity = loginMode > 0;
 
                     connectedSql = new SQLConnect();
                     connectedSql.Connect(server, database, user, pass, integratedSecurity);
@@ -250,7 +250,7 @@ namespace AutoCADInterface
             try
             {
                 dorronoLogging.Log(CoderE.WPFFRAMEWORK, SeverityE.TRACE, "PDTLinkWindowViewModel OnCutlistOutputCommandMessage Start");
-                if ((message != null))
+                if (message != null)
                 {
                     if (message.iMode == 1)
                     {
