@@ -521,7 +521,7 @@ namespace AutoCADInterface
                 app.Resources.MergedDictionaries.Add(dict_wpfFrameworkResource);
 
                 TimeSpan span = DateTime.Now - start;
-                dorrono.Base.TimeSpanLog.TimeLog(string.Format("End LoadingResources Styles dictionaries {0}", span.Milliseconds));
+                dorrono.Base.TimeSpanLog.TimeLog(string.Format("End LoadingResources Styles dictionaries {0}", span.TotalMilliseconds));
             }
         }
 
@@ -1096,6 +1096,7 @@ namespace AutoCADInterface
                 dorrono.MVVMHelper.ServiceLocator.Add<WPFFramework.HelperClassen.IErrorHandling>(new WPFFramework.HelperClassen.ErrorHandling());
 
                 loadResources();
+                retVal = 1;
             }
             catch (Exception exc)
             {
@@ -1544,6 +1545,10 @@ namespace AutoCADInterface
             WPFFramework.ViewModel.dorronoGlobalAboutDialogViewModel viewModel = new WPFFramework.ViewModel.dorronoGlobalAboutDialogViewModel(aboutDialog);
             aboutDialog.DataContext = viewModel;
             aboutDialog.ShowDialog();
+            if (messageBroker != null)
+            {
+                messageBroker.RemoveReceiver<AutoCADInterface.Services.Message.IOrderDataWndSourceInitializedMessage>(OrderDataWindowSourceInitialized);
+            }
 
             return retVal;
         }
@@ -2831,6 +2836,7 @@ namespace AutoCADInterface
                                 incidentHelper.CheckAllOrdersForNewElements(proadminCollection, picturePath, true, calculationAvailable, noDorronoPlan, userCalcPrinciple, false);
                                 incidentHelper.CheckAllOrdersForOrderSteps(proadminCollection, true, userCalcPrinciple);
                                 databaseHelper.RetsetCalculationFlag(orderId);
+                                retVal = 1;
                             }
                         }
                         else
@@ -2977,6 +2983,7 @@ namespace AutoCADInterface
                     dorrono.Base.dorronoLogging.Log((dorrono.Base.CoderE)3, dorrono.Base.SeverityE.Info, "SaveCmsIncident->CheckOrderForNewElements");
                     incidentHelper.CheckAllOrdersForNewElements(proadminCollection, picturePath, true, calculationAvailable, noDorronoPlan, userCalcPrinciple, false);
                     incidentHelper.CheckForCorruptedData();
+                    retVal = 1;
                 }
 
                 dorrono.Base.dorronoLogging.Log(dorrono.Base.CoderE.ComInterface, dorrono.Base.SeverityE.Info, string.Format("...End SaveCmsIncident(...), ReturnValue={0}", retVal));
@@ -3033,6 +3040,7 @@ namespace AutoCADInterface
                     WPFFramework.HelperClassen.Database.DatabaseHelper databaseHelper = new WPFFramework.HelperClassen.Database.DatabaseHelper(sqlConnect);
                     dorrono.Base.dorronoLogging.Log((dorrono.Base.CoderE)3, dorrono.Base.SeverityE.Info, "DeleteCmsIncident->DeleteDependingIncidentOrderObjects");
                     databaseHelper.DeleteDependingIncidentOrderObjects(orderName, orderId);
+                    retVal = 1;
                 }
                 else
                 {
@@ -3750,7 +3758,7 @@ namespace AutoCADInterface
                     // convert "http://" to "https://"
                     if (iniValue_IFURN_ROOTHTTP.IndexOf("http:", StringComparison.CurrentCultureIgnoreCase) > -1)
                     {
-                        iniValue_IFURN_ROOTHTTP = iniValue_IFURN_ROOTHTTP.Replace("http:", "https:");
+                        iniValue_IFURN_ROOTHTTP = System.Text.RegularExpressions.Regex.Replace(iniValue_IFURN_ROOTHTTP, "http:", "https:", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                     }
 
                     applicationSettings.SetSetting("IFURN_ROOTHTTP", iniValue_IFURN_ROOTHTTP, isSaved: false);

@@ -95,15 +95,15 @@ namespace AutoCADInterface.Tests
             Commands commands = TestDatabase.Start("INSERT INTO PROADMIN (ID, NAME, TYPE) VALUES (10, 'O10', 173), (11, 'O11', 173), (12, 'O12', 173);"
                 + $"INSERT INTO USERS (NAME, CALCPRINCIPLE) VALUES ('{TestDatabase.User}', 'P1');");
 
-            commands.SaveCmsIncident("O10", 10);
-            commands.SaveCmsIncident("", 11);
+            Assert.Equal(1, commands.SaveCmsIncident("O10", 10));
+            Assert.Equal(-1, commands.SaveCmsIncident("", 11));
             commands.SaveCmsIncident("O10", 10);
             commands.SaveCmsIncident("O12", 12);
             Assert.Equal("10 P1,12 P1", TestDatabase.Scalar("SELECT string_agg(ORDER_ID || ' ' || CALCPRINCIPLE, ',' ORDER BY ORDER_ID) FROM CMSINCIDENT"));
 
-            commands.DeleteCmsIncident("", 10);
+            Assert.Equal(-1, commands.DeleteCmsIncident("", 10));
             Assert.Equal(2L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
-            commands.DeleteCmsIncident("O10", 10);
+            Assert.Equal(1, commands.DeleteCmsIncident("O10", 10));
             Assert.Equal(1L, TestDatabase.Scalar("SELECT count(*) FROM CMSINCIDENT"));
         }
 

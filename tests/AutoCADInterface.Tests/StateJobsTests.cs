@@ -133,9 +133,9 @@ namespace AutoCADInterface.Tests
         [Fact]
         public void SettingsComeFromTheIniOfTheCallingArx()
         {
-            Commands commands = Host.Start("[ENV]\nIMOSDB_SERVER=first\nLANGUAGE=ENG\nGUI_STYLE=2\nDEV_LEVEL=2.5\nGUI_LEVEL=3\n");
+            Commands commands = Host.Start("[ENV]\nIMOSDB_SERVER=first\nLANGUAGE=ENG\nGUI_STYLE=2\nDEV_LEVEL=2.5\nGUI_LEVEL=3\n[iFURN]\nRootHTTPOverride=HTTP://furn.example/\n");
             Assert.Equal(1, commands.CreateBulkInserter());
-            Assert.Equal("first|ENG", Host.Settings("DB_SERVER", "LANGUAGE"));
+            Assert.Equal("first|ENG|https://furn.example/", Host.Settings("DB_SERVER", "LANGUAGE", "IFURN_ROOTHTTP"));
             Assert.Equal(2.5f, ServiceLocator.Resolve<IDevLevel>().Value);
             Assert.Equal(3, ServiceLocator.Resolve<IGuiLevel>().Value);
 

@@ -47,7 +47,7 @@ namespace AutoCADInterface
                     var assemblies = AppDomain.CurrentDomain.GetAssemblies();
                     if (assemblies != null)
                     {
-                        retValue = assemblies.Single(item =>
+                        retValue = assemblies.FirstOrDefault(item =>
                         {
                             var itemName = item.GetName();
                             return itemName != null && itemName.Name.Equals(name);

@@ -99,6 +99,7 @@ namespace AutoCADInterface
                         }
                     }
                     ServiceLocator.Add<IMSGFile>(msgFile);
+                    _msgFile = msgFile;
                 }
                 #endregion
 

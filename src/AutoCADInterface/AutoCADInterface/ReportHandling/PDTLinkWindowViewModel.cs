@@ -95,6 +95,7 @@ namespace AutoCADInterface
                         }
                     }
                     ServiceLocator.Add<IMSGFile>(msgFile);
+                    _msgFile = msgFile;
                 }
                 #endregion
 
