@@ -26,20 +26,20 @@ while ((line = Console.ReadLine()) != null)
         continue;
     }
 
-    ParameterInfo[] parameters = method.GetParameters();
-    object[] values = new object[parameters.Length];
-    int next = 0;
-    for (int i = 0; i < parameters.Length; i++)
-    {
-        if (parameters[i].IsOut)
-        {
-            continue;
-        }
-        values[i] = next < arguments.Length ? Convert(arguments[next++], parameters[i].ParameterType) : parameters[i].DefaultValue;
-    }
-
     try
     {
+        ParameterInfo[] parameters = method.GetParameters();
+        object[] values = new object[parameters.Length];
+        int next = 0;
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            if (parameters[i].IsOut)
+            {
+                continue;
+            }
+            values[i] = next < arguments.Length ? Convert(arguments[next++], parameters[i].ParameterType) : parameters[i].DefaultValue;
+        }
+
         object result = method.Invoke(commands, values);
         StringBuilder output = new StringBuilder($"{method.Name} -> {(method.ReturnType == typeof(void) ? "(void)" : Format(result))}");
         for (int i = 0; i < parameters.Length; i++)
@@ -54,6 +54,10 @@ while ((line = Console.ReadLine()) != null)
     catch (TargetInvocationException exc)
     {
         Console.WriteLine($"{method.Name} !! {exc.InnerException.GetType().Name}: {Format(exc.InnerException.Message.Trim())}");
+    }
+    catch (Exception exc)
+    {
+        Console.WriteLine($"{method.Name} !! {exc.GetType().Name}: {Format(exc.Message.Trim())}");
     }
 }
 
